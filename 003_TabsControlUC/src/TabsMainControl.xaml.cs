@@ -516,6 +516,7 @@ namespace TabsControlUC
             {
                 if (MainGrid.ColumnDefinitions.Count == 0)
                 {
+                    IsHorizontal = false;
                     ColumnDefinition contentColumn = new ColumnDefinition
                     {
                         Width = new GridLength(1, GridUnitType.Star)
@@ -549,6 +550,7 @@ namespace TabsControlUC
             {
                 if (MainGrid.RowDefinitions.Count == 0)
                 {
+                    IsHorizontal = true;
                     RowDefinition contentrow = new RowDefinition
                     {
                         Height = new GridLength(1, GridUnitType.Star)
