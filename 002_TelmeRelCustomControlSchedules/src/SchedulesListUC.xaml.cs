@@ -1535,6 +1535,7 @@ namespace TelmeRel.CustomControl.Schedules
                     obScheduleDt.DayGrid.Background = TelmeRel.Library.StyleLibrary.Instance().scbColorSchedule3;
                     obScheduleDt.evtView += new EventHandler(ObScheduleDt_evtView);
                     obScheduleDt.evtSubmit += new EventHandler(ObEditSchedule_evtSubmit);
+                    obScheduleDt.evtSelection += new EventHandler(ObScheduleDt_evtSelection);
                     Scheduleslstbx.Children.Add(obScheduleDt);
                     obScheduleDt.Tag = obScheduleData;
                     obSchedulesLogic.lstSchedules.Add(obScheduleData);
