@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace TelmeRel
+{
+    public partial class App : Application
+    {
+    }
+}
