@@ -26,7 +26,7 @@ namespace TelmeRel.CustomControl.Schedules
                 ScheduleScroll = new ScrollViewer();
                 ScheduleScroll.HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled;
                 ScheduleScroll.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
-                ScheduleScroll.ScrollChanged += (sender, e) => evtScrollChanged?.Invoke(this, e);
+                ScheduleScroll.ScrollChanged += (sender, e) => { if (e.VerticalChange != 0) evtScrollChanged?.Invoke(this, e); };
                 ScheduleScroll.Content = Scheduleslstbx;
                 this.Content = ScheduleScroll;
             }
