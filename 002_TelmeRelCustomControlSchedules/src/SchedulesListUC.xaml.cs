@@ -1772,6 +1772,7 @@ namespace TelmeRel.CustomControl.Schedules
                 else
                 {
                     this.EditSchedule(obActivity);
+                    obSchedulesLogic.UpdateActivitiesCount(ScheduleCountTxt);
                 }
             }
             catch (Exception ex)
