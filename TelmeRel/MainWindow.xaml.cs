@@ -22,6 +22,7 @@ namespace TelmeRel
         private ClsQueueLogic obQueueLogic;
         private AssistantLogic obAssistantLogic;
         private TabsMainControl obTabsMainControl;
+        private SchedulesListUC obSchedulesListUC;
 
         public MainWindow()
         {
@@ -30,7 +31,7 @@ namespace TelmeRel
             {
                 strBaseUrl = ConfigurationManager.AppSettings["BaseUrl"];
                 strSessionId = ConfigurationManager.AppSettings["SessionId"];
-                string strDataDir = Path.GetFullPath(ConfigurationManager.AppSettings["DataDir"]);
+                string strDataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["DataDir"]);
                 string strTempDir = Path.Combine(strDataDir, "temp") + Path.DirectorySeparatorChar;
                 Directory.CreateDirectory(strTempDir);
 
@@ -41,12 +42,34 @@ namespace TelmeRel
 
                 obTabsMainControl = new TabsMainControl();
                 obTabsMainControl.evtRefresh += ObTabsMainControl_evtRefresh;
+                obTabsMainControl.evtResetUI += ObTabsMainControl_evtResetUI;
                 this.Content = obTabsMainControl;
 
                 SchedulesLogic obSchedulesLogic = new SchedulesLogic(strBaseUrl, strSessionId, obQueueLogic, obAssistantLogic);
-                SchedulesListUC obSchedulesListUC = new SchedulesListUC(obQueueLogic, obAssistantLogic, obSchedulesLogic, true, true, false, false, false, true, true);
+                obSchedulesListUC = new SchedulesListUC(obQueueLogic, obAssistantLogic, obSchedulesLogic, true, true, false, false, false, true, true);
                 obAssistantLogic.evtResponse += obSchedulesListUC.HandleResponse;
                 obSchedulesListUC.evtView += ObSchedulesListUC_evtView;
+                obSchedulesListUC.TypeFilterBd.Visibility = Visibility.Visible;
+                obSchedulesListUC.GroupFilterBd.Visibility = Visibility.Visible;
+                obTabsMainControl.AddNewTabVertical(obSchedulesListUC, "Schedules", "My Schedule", "schedules");
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// After the last tab is closed, to open the schedule list again, taken out of the tab that held it
+        /// </summary>
+        private void ObTabsMainControl_evtResetUI(object sender, EventArgs e)
+        {
+            try
+            {
+                if (obSchedulesListUC.Parent is ContentControl obOldTab)
+                {
+                    obOldTab.Content = null;
+                }
                 obTabsMainControl.AddNewTabVertical(obSchedulesListUC, "Schedules", "My Schedule", "schedules");
             }
             catch (Exception ex)
