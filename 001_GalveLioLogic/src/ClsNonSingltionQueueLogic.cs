@@ -139,15 +139,21 @@ namespace GalveLio.Logic
             {
                 if (!objHeaderQueue.isFileUploading)
                 {
-                    arrHeaderQueue.Add(objHeaderQueue);
-                    if (!isDirect)
-                        writeQueueDataToFile(arrHeaderQueue, strQDataFilePath);
+                    lock (arrHeaderQueue)
+                    {
+                        arrHeaderQueue.Add(objHeaderQueue);
+                        if (!isDirect)
+                            writeQueueDataToFile(arrHeaderQueue, strQDataFilePath);
+                    }
                 }
                 else
                 {
-                    arrFileHeaderQueue.Add(objHeaderQueue);
-                    if (!isDirect)
-                        writeQueueDataToFile(arrFileHeaderQueue, strQFileDataFilePath);
+                    lock (arrFileHeaderQueue)
+                    {
+                        arrFileHeaderQueue.Add(objHeaderQueue);
+                        if (!isDirect)
+                            writeQueueDataToFile(arrFileHeaderQueue, strQFileDataFilePath);
+                    }
                 }
             }
             catch (Exception ex)
@@ -380,18 +386,19 @@ namespace GalveLio.Logic
                     if (!objHeaderQueue.isFileUploading)
                     {
                         blQRunning = false;
-                        ProcessQueue();
+                        new Thread(ProcessQueue1) { IsBackground = true }.Start();
                     }
                     else
                     {
                         blFileQRunning = false;
-                        ProcessFileQueue();
+                        new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                     }
                 }
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.StackTrace + "  verifyOperation ");
+                if (!objHeaderQueue.isFileUploading) blQRunning = false; else blFileQRunning = false;
             }
         }
 
@@ -449,8 +456,9 @@ namespace GalveLio.Logic
                     {
                         if (!isDirect)
                         {
+                            Thread.Sleep(CommonStaticData.intTimeOut);
                             blQRunning = false;
-                            ProcessQueue();
+                            new Thread(ProcessQueue1) { IsBackground = true }.Start();
                         }
                         else
                         {
@@ -462,6 +470,7 @@ namespace GalveLio.Logic
             catch (System.Exception ex)
             {
                 System.Console.WriteLine(ex.StackTrace);
+                if (!objHeaderQueue.isFileUploading) blQRunning = false; else blFileQRunning = false;
             }
         }
 
@@ -497,8 +506,8 @@ namespace GalveLio.Logic
         {
             try
             {
-                String[] arrStr = { "'", "\"", "&", "!", "+", "?", "#", "|" };
-                String[] arrAscii = { "27", "22", "26", "21", "2B", "3F", "23", "7C" };
+                String[] arrStr = { "%", "'", "\"", "&", "!", "+", "?", "#", "|" };
+                String[] arrAscii = { "25", "27", "22", "26", "21", "2B", "3F", "23", "7C" };
                 String strConvertedString = "";
 
                 if (arrStr.Length == arrAscii.Length)
@@ -528,11 +537,14 @@ namespace GalveLio.Logic
                 List<ClsHeaderQueue> tmpArrHeaderQueue = objHeaderQueue.isFileUploading ? arrFileHeaderQueue : arrHeaderQueue;
                 
                 int intIndex = -1;
-                for (intIndex = 0; intIndex < tmpArrHeaderQueue.Count; intIndex++)
+                lock (tmpArrHeaderQueue)
                 {
-                    if (tmpArrHeaderQueue[intIndex].strVerifyId == objHeaderQueue.strVerifyId)
+                    for (intIndex = 0; intIndex < tmpArrHeaderQueue.Count; intIndex++)
                     {
-                        break;
+                        if (tmpArrHeaderQueue[intIndex].strVerifyId == objHeaderQueue.strVerifyId)
+                        {
+                            break;
+                        }
                     }
                 }
                 if (evtOperationResult != null)
@@ -543,12 +555,15 @@ namespace GalveLio.Logic
                     objClsQResultArgs.IsVerify = blIsVerify;
                     evtOperationResult(null, objClsQResultArgs);
                 }
-                if (intIndex < tmpArrHeaderQueue.Count)
+                lock (tmpArrHeaderQueue)
                 {
-                    tmpArrHeaderQueue.RemoveAt(intIndex);
-                }
+                    if (intIndex < tmpArrHeaderQueue.Count)
+                    {
+                        tmpArrHeaderQueue.RemoveAt(intIndex);
+                    }
 
-                writeQueueDataToFile(tmpArrHeaderQueue, objHeaderQueue.isFileUploading ? strQFileDataFilePath : strQDataFilePath);
+                    writeQueueDataToFile(tmpArrHeaderQueue, objHeaderQueue.isFileUploading ? strQFileDataFilePath : strQDataFilePath);
+                }
 
                 printLog("GalveLioTest", "success " + objHeaderQueue.strOperation);
 
@@ -562,12 +577,12 @@ namespace GalveLio.Logic
                 if (!objHeaderQueue.isFileUploading)
                 {
                     blQRunning = false;
-                    ProcessQueue();
+                    new Thread(ProcessQueue1) { IsBackground = true }.Start();
                 }
                 else
                 {
                     blFileQRunning = false;
-                    ProcessFileQueue();
+                    new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                 }
             }
         }
@@ -665,8 +680,9 @@ namespace GalveLio.Logic
                     {
                         if (!isDirect)
                         {
+                            Thread.Sleep(CommonStaticData.intTimeOut);
                             blFileQRunning = false;
-                            ProcessFileQueue();
+                            new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                         }
                         else
                         {
@@ -682,6 +698,7 @@ namespace GalveLio.Logic
             catch (Exception ex)
             {
                 Console.WriteLine(ex.StackTrace);
+                blFileQRunning = false;
             }
         }
 
@@ -732,7 +749,7 @@ namespace GalveLio.Logic
                             {
                                 foreach (var item in objHeaderQueue.LstUploadFile)
                                 {
-                                    if (item.FilePath != null && File.Exists(item.FilePath))
+                                    if (blDeleteAfterSent && item.FilePath != null && File.Exists(item.FilePath))
                                     {
                                         File.Delete(item.FilePath);
                                     }
@@ -764,8 +781,9 @@ namespace GalveLio.Logic
                         {
                             if (!isDirect)
                             {
+                                Thread.Sleep(CommonStaticData.intTimeOut);
                                 blFileQRunning = false;
-                                ProcessFileQueue();
+                                new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                             }
                             else
                             {
@@ -777,8 +795,9 @@ namespace GalveLio.Logic
                     {
                         if (!isDirect)
                         {
+                            Thread.Sleep(CommonStaticData.intTimeOut);
                             blFileQRunning = false;
-                            ProcessFileQueue();
+                            new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                         }
                         else
                         {
@@ -794,13 +813,14 @@ namespace GalveLio.Logic
             catch (Exception ex)
             {
                 Console.WriteLine(ex.StackTrace);
+                blFileQRunning = false;
             }
         }
 
         /**
          * To read queue file from local folder
          */
-        private object readQueueDataFromFile(String strFilePath)
+        private object readQueueDataFromFile(String strFilePath, int intTries = 5)
         {
             try
             {
@@ -809,6 +829,11 @@ namespace GalveLio.Logic
                     Object objQueueData = new BinaryFormatter().Deserialize(fs);
                     return objQueueData;
                 }
+            }
+            catch (IOException) when (intTries > 0 && File.Exists(strFilePath))
+            {
+                Thread.Sleep(200);
+                return readQueueDataFromFile(strFilePath, intTries - 1);
             }
             catch (Exception)
             {
@@ -825,10 +850,13 @@ namespace GalveLio.Logic
             {
                 if (!isDirect)
                 {
-                    using (Stream fs = new FileStream(strFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                    lock (objQueueData)
                     {
-                        BinaryFormatter formatter = new BinaryFormatter();
-                        formatter.Serialize(fs, objQueueData);
+                        using (Stream fs = new FileStream(strFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                        {
+                            BinaryFormatter formatter = new BinaryFormatter();
+                            formatter.Serialize(fs, objQueueData);
+                        }
                     }
                 }
             }
@@ -867,33 +895,36 @@ namespace GalveLio.Logic
         {
             try
             {
-                ClsHeaderQueue queue = null;
-                foreach (ClsHeaderQueue item in arrHeaderQueue)
+                lock (arrHeaderQueue)
                 {
-                    if (item.strVerifyId == strVerifyId)
+                    ClsHeaderQueue queue = null;
+                    foreach (ClsHeaderQueue item in arrHeaderQueue)
                     {
-                        queue = item;
-                        break;
+                        if (item.strVerifyId == strVerifyId)
+                        {
+                            queue = item;
+                            break;
 
+                        }
                     }
-                }
 
-                if (queue != null)
-                {
-                    if (queue.strStatus == "process")
+                    if (queue != null)
                     {
-                        arrHeaderQueue.Remove(queue);
-                    }
-                    else
-                    {
-                        arrHeaderQueue.Remove(queue);
-                    }
+                        if (queue.strStatus == "process")
+                        {
+                            arrHeaderQueue.Remove(queue);
+                        }
+                        else
+                        {
+                            arrHeaderQueue.Remove(queue);
+                        }
                         
-                }
+                    }
 
-                if (UpdateQueueFile)
-                {
-                    writeQueueDataToFile(arrHeaderQueue, strQDataFilePath);
+                    if (UpdateQueueFile)
+                    {
+                        writeQueueDataToFile(arrHeaderQueue, strQDataFilePath);
+                    }
                 }
             }
             catch (Exception)
@@ -908,45 +939,48 @@ namespace GalveLio.Logic
         {
             try
             {
-                ClsHeaderQueue queue = null;
-                foreach (ClsHeaderQueue item in arrFileHeaderQueue)
+                lock (arrFileHeaderQueue)
                 {
-                    if (item.strVerifyId == strVerifyId)
+                    ClsHeaderQueue queue = null;
+                    foreach (ClsHeaderQueue item in arrFileHeaderQueue)
                     {
-                        queue = item;
-                        break;
-
-                    }
-                }
-
-                if (queue!=null)
-                {
-                    if (queue.strStatus == "process")
-                    {
-                        objWebServiceAPI.CancelUploading();
-                    }
-                    else
-                    {
-                        arrFileHeaderQueue.Remove(queue);
-
-                        try
+                        if (item.strVerifyId == strVerifyId)
                         {
-                            if (File.Exists(queue.strFilePath))
+                            queue = item;
+                            break;
+
+                        }
+                    }
+
+                    if (queue!=null)
+                    {
+                        if (queue.strStatus == "process")
+                        {
+                            objWebServiceAPI.CancelUploading();
+                        }
+                        else
+                        {
+                            arrFileHeaderQueue.Remove(queue);
+
+                            try
                             {
-                                File.Delete(queue.strFilePath);
+                                if (File.Exists(queue.strFilePath))
+                                {
+                                    File.Delete(queue.strFilePath);
+                                }
                             }
-                        }
-                        catch (Exception ex)
-                        {
-                            Console.WriteLine(ex.StackTrace);
-                        }
+                            catch (Exception ex)
+                            {
+                                Console.WriteLine(ex.StackTrace);
+                            }
                         
+                        }
                     }
-                }
                 
-                if (UpdateQueueFile)
-                {
-                    writeQueueDataToFile(arrFileHeaderQueue, strQFileDataFilePath);
+                    if (UpdateQueueFile)
+                    {
+                        writeQueueDataToFile(arrFileHeaderQueue, strQFileDataFilePath);
+                    }
                 }
             }
             catch (Exception)

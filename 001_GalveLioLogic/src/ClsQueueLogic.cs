@@ -125,13 +125,19 @@ namespace GalveLio.Logic
             {
                 if (! objHeaderQueue.isFileUploading)
                 {
-                    arrHeaderQueue.Add(objHeaderQueue);
-                    writeQueueDataToFile(arrHeaderQueue, strQDataFilePath);
+                    lock (arrHeaderQueue)
+                    {
+                        arrHeaderQueue.Add(objHeaderQueue);
+                        writeQueueDataToFile(arrHeaderQueue, strQDataFilePath);
+                    }
                 }
                 else
                 {
-                    arrFileHeaderQueue.Add(objHeaderQueue);
-                    writeQueueDataToFile(arrFileHeaderQueue, strQFileDataFilePath);
+                    lock (arrFileHeaderQueue)
+                    {
+                        arrFileHeaderQueue.Add(objHeaderQueue);
+                        writeQueueDataToFile(arrFileHeaderQueue, strQFileDataFilePath);
+                    }
                 }
             }
             catch (Exception e)
@@ -341,18 +347,19 @@ namespace GalveLio.Logic
                     if (!objHeaderQueue.isFileUploading)
                     {
                         blQRunning = false;
-                        ProcessQueue();
+                        new Thread(ProcessQueue1) { IsBackground = true }.Start();
                     }
                     else
                     {
                         blFileQRunning = false;
-                        ProcessFileQueue();
+                        new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                     }
                 }
             }
             catch (Exception e)
             {     
                 Console.WriteLine(e.StackTrace + "  verifyOperation ");
+                if (!objHeaderQueue.isFileUploading) blQRunning = false; else blFileQRunning = false;
             }
         }
 
@@ -404,14 +411,16 @@ namespace GalveLio.Logic
                     }
                     else
                     {
+                        Thread.Sleep(CommonStaticData.intTimeOut);
                         blQRunning = false;
-                        ProcessQueue();
+                        new Thread(ProcessQueue1) { IsBackground = true }.Start();
                     }
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.StackTrace);
+                if (!objHeaderQueue.isFileUploading) blQRunning = false; else blFileQRunning = false;
             }
         }
 
@@ -440,8 +449,8 @@ namespace GalveLio.Logic
         {
             try
             {
-                String[] specialChars = { "'", "\"", "&", "!", "+", "?", "#", "|" };
-                String[] charASCII = { "27", "22", "26", "21", "2B", "3F", "23", "7C" };
+                String[] specialChars = { "%", "'", "\"", "&", "!", "+", "?", "#", "|" };
+                String[] charASCII = { "25", "27", "22", "26", "21", "2B", "3F", "23", "7C" };
                 String greeting = "";
                 if (specialChars.Length == charASCII.Length)
                 {
@@ -471,11 +480,14 @@ namespace GalveLio.Logic
             {
                 List<ClsHeaderQueue> q = objHeaderQueue.isFileUploading ? arrFileHeaderQueue : arrHeaderQueue;
                 int intPos = -1;
-                for (intPos = 0; intPos < q.Count; intPos++)
+                lock (q)
                 {
-                    if (q[intPos].strVerifyId == objHeaderQueue.strVerifyId)
+                    for (intPos = 0; intPos < q.Count; intPos++)
                     {
-                        break;
+                        if (q[intPos].strVerifyId == objHeaderQueue.strVerifyId)
+                        {
+                            break;
+                        }
                     }
                 }
                 if (evtOperationResult != null)
@@ -486,12 +498,15 @@ namespace GalveLio.Logic
                     objResult.IsVerify = blIsVerify;
                     evtOperationResult(null, objResult);
                 }
-                if (intPos < q.Count)
+                lock (q)
                 {
-                    q.RemoveAt(intPos);
-                }
+                    if (intPos < q.Count)
+                    {
+                        q.RemoveAt(intPos);
+                    }
 
-                writeQueueDataToFile(q, objHeaderQueue.isFileUploading ? strQFileDataFilePath : strQDataFilePath);
+                    writeQueueDataToFile(q, objHeaderQueue.isFileUploading ? strQFileDataFilePath : strQDataFilePath);
+                }
             }
             catch (Exception e)
             {
@@ -502,12 +517,12 @@ namespace GalveLio.Logic
                 if (!objHeaderQueue.isFileUploading)
                 {
                     blQRunning = false;
-                    ProcessQueue();
+                    new Thread(ProcessQueue1) { IsBackground = true }.Start();
                 }
                 else
                 {
                     blFileQRunning = false;
-                    ProcessFileQueue();
+                    new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                 }
             }
         }
@@ -583,8 +598,9 @@ namespace GalveLio.Logic
                     }
                     else
                     {
+                        Thread.Sleep(CommonStaticData.intTimeOut);
                         blFileQRunning = false;
-                        ProcessFileQueue();
+                        new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                     }
                 }
                 else
@@ -596,6 +612,7 @@ namespace GalveLio.Logic
             catch (Exception e)
             {
                 Console.WriteLine(e.StackTrace);
+                blFileQRunning = false;
             }
         }
 
@@ -641,7 +658,7 @@ namespace GalveLio.Logic
                             {
                                 foreach (UploadFile uploadFile in objHeaderQueue.LstUploadFile)
                                 {
-                                    if (uploadFile.FilePath != null && File.Exists(uploadFile.FilePath))
+                                    if (blDeleteAfterSent && uploadFile.FilePath != null && File.Exists(uploadFile.FilePath))
                                     {
                                         File.Delete(uploadFile.FilePath);
                                     }
@@ -666,14 +683,16 @@ namespace GalveLio.Logic
                         }
                         else
                         {
+                            Thread.Sleep(CommonStaticData.intTimeOut);
                             blFileQRunning = false;
-                            ProcessFileQueue();
+                            new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                         }
                     }
                     else
                     {
+                        Thread.Sleep(CommonStaticData.intTimeOut);
                         blFileQRunning = false;
-                        ProcessFileQueue();
+                        new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
                     }
 
                 }
@@ -686,11 +705,12 @@ namespace GalveLio.Logic
             catch (Exception e)
             {
                 Console.WriteLine(e.StackTrace);
+                blFileQRunning = false;
             }
         }
 
 
-        private object readQueueDataFromFile(String strFilePath)
+        private object readQueueDataFromFile(String strFilePath, int intTries = 5)
         {
             try
             {
@@ -701,6 +721,11 @@ namespace GalveLio.Logic
                     object objBfr = formatter.Deserialize(stream);
                     return objBfr;
                 }
+            }
+            catch (IOException) when (intTries > 0 && File.Exists(strFilePath))
+            {
+                Thread.Sleep(200);
+                return readQueueDataFromFile(strFilePath, intTries - 1);
             }
             catch (Exception)
             {
@@ -714,10 +739,13 @@ namespace GalveLio.Logic
         {     
             try
             {
-                using (Stream stream = new FileStream(strFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                lock (objQueueData)
                 {
-                    BinaryFormatter formatter = new BinaryFormatter();
-                    formatter.Serialize(stream, objQueueData);
+                    using (Stream stream = new FileStream(strFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                    {
+                        BinaryFormatter formatter = new BinaryFormatter();
+                        formatter.Serialize(stream, objQueueData);
+                    }
                 }
             }
             catch (Exception e)
@@ -752,31 +780,34 @@ namespace GalveLio.Logic
         {            
             try
             {
-                ClsHeaderQueue objHead = null;
-                foreach (var objclsheader in arrHeaderQueue  )
+                lock (arrHeaderQueue)
                 {
-                    if (objclsheader.strVerifyId == strVerifyId)
+                    ClsHeaderQueue objHead = null;
+                    foreach (var objclsheader in arrHeaderQueue  )
                     {
-                        objHead = objclsheader;
-                        break;
+                        if (objclsheader.strVerifyId == strVerifyId)
+                        {
+                            objHead = objclsheader;
+                            break;
+                        }
+                  
                     }
-                      
-                }
-                if (objHead != null)
-                {
-                    if (objHead.strStatus == "process")
-                    {                        
-                        arrHeaderQueue.Remove(objHead);
-                    }
-                    else
+                    if (objHead != null)
                     {
-                        arrHeaderQueue.Remove(objHead);
+                        if (objHead.strStatus == "process")
+                        {                        
+                            arrHeaderQueue.Remove(objHead);
+                        }
+                        else
+                        {
+                            arrHeaderQueue.Remove(objHead);
+                        }
                     }
-                }
 
-                if (UpdateQueueFile)
-                {
-                    writeQueueDataToFile(arrHeaderQueue, strQDataFilePath);
+                    if (UpdateQueueFile)
+                    {
+                        writeQueueDataToFile(arrHeaderQueue, strQDataFilePath);
+                    }
                 }
             }
             catch (Exception)
@@ -790,42 +821,45 @@ namespace GalveLio.Logic
             
             try
             {
-                ClsHeaderQueue objHead = null;
-                foreach (var objclsheader in arrFileHeaderQueue)
+                lock (arrFileHeaderQueue)
                 {
-                    if (objclsheader.strVerifyId == strVerifyId)
+                    ClsHeaderQueue objHead = null;
+                    foreach (var objclsheader in arrFileHeaderQueue)
                     {
-                        objHead = objclsheader;
-                        break;
-                    }
-
-                }
-                if (objHead != null)
-                {
-                    if (objHead.strStatus == "process")
-                    {                        
-                        objWebServiceAPI.CancelUploading();
-                    }
-                    else
-                    {
-                        arrFileHeaderQueue.Remove(objHead);
-                        try
+                        if (objclsheader.strVerifyId == strVerifyId)
                         {
-                            if (File.Exists(objHead.strFilePath))
+                            objHead = objclsheader;
+                            break;
+                        }
+
+                    }
+                    if (objHead != null)
+                    {
+                        if (objHead.strStatus == "process")
+                        {                        
+                            objWebServiceAPI.CancelUploading();
+                        }
+                        else
+                        {
+                            arrFileHeaderQueue.Remove(objHead);
+                            try
                             {
-                                File.Delete(objHead.strFilePath);
+                                if (File.Exists(objHead.strFilePath))
+                                {
+                                    File.Delete(objHead.strFilePath);
+                                }
+                            }
+                            catch (Exception e)
+                            {
+                                Console.WriteLine(e.StackTrace);
                             }
                         }
-                        catch (Exception e)
-                        {
-                            Console.WriteLine(e.StackTrace);
-                        }
                     }
-                }
 
-                if (UpdateQueueFile)
-                {
-                    writeQueueDataToFile(arrFileHeaderQueue, strQFileDataFilePath);
+                    if (UpdateQueueFile)
+                    {
+                        writeQueueDataToFile(arrFileHeaderQueue, strQFileDataFilePath);
+                    }
                 }
             }
             catch (Exception)

@@ -3,8 +3,10 @@ using GalveLio.Logic;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Threading;
 using Xunit;
@@ -24,6 +26,20 @@ namespace GalveLioLogic.Tests
             return obQueue;
         }
 
+        /// <summary>
+        /// Queues the operation, then 20 more while the queue runs
+        /// </summary>
+        private static void QueueWhileRunning(Action<ClsHeaderQueue> obHandle, Action obStart, string strTitle)
+        {
+            obHandle(StubContext.AddSchedule("v-send", strTitle));
+            obStart();
+            for (int i = 0; i < 20; i++)
+            {
+                obHandle(StubContext.AddSchedule("v-more" + i, "more"));
+                obStart();
+            }
+        }
+
         [Fact]
         public void QueuedOperationIsSentAndLeavesTheQueue()
         {
@@ -32,23 +48,28 @@ namespace GalveLioLogic.Tests
                 ClsQueueLogic obQueue = Singleton(obStub);
                 ResultCollector obResults = new ResultCollector();
                 obQueue.evtOperationResult += obResults.OnResult;
+                List<int> lstDepths = new List<int>();
+                EventHandler<ClsQResultArgs> obDepth = (sender, e) => { lock (lstDepths) lstDepths.Add(new StackTrace().FrameCount); };
+                obQueue.evtOperationResult += obDepth;
                 try
                 {
-                    string strTitle = "Tom & Jerry's + #1 | x";
-                    obQueue.handleObject(StubContext.AddSchedule("v-send", strTitle));
-                    obQueue.StartQueue();
+                    string strTitle = "Tom & Jerry's + #1 | x = 100%41 é";
+                    QueueWhileRunning(obQueue.handleObject, obQueue.StartQueue, strTitle);
 
                     ClsQResultArgs obResult = obResults.Wait();
                     Assert.Equal("v-send", obResult.objClsHeaderQueue.strVerifyId);
                     Assert.False(obResult.IsVerify);
                     Assert.Equal("1", new WebServiceAPI().GetServiceResponse1(obResult.strResult)["status"].ToString());
-                    Assert.Equal(new[] { strTitle }, obStub.Titles());
                     Assert.True(StubContext.WaitUntil(() => obQueue.getArrHeaderQueueData(false).Count == 0));
+                    Assert.Equal(new[] { strTitle }.Concat(Enumerable.Repeat("more", 20)), obStub.Titles());
                     Assert.Empty(new ClsNonSingltionQueueLogic(strSingletonDir, obStub.TempDir, obStub.BaseUrl, false).getArrHeaderQueueData(false));
+                    // each operation is sent from a fresh stack, not one level deeper than the one before
+                    lock (lstDepths) Assert.Single(lstDepths.Distinct());
                 }
                 finally
                 {
                     obQueue.evtOperationResult -= obResults.OnResult;
+                    obQueue.evtOperationResult -= obDepth;
                 }
             }
         }
@@ -79,6 +100,65 @@ namespace GalveLioLogic.Tests
         }
 
         [Fact]
+        public void OperationsAddedWhileTheQueueRunsAreAllSentAndSaved()
+        {
+            using (StubContext obStub = new StubContext())
+            {
+                ClsNonSingltionQueueLogic obQueue = obStub.NewQueue();
+                List<int> lstDepths = new List<int>();
+                obQueue.evtOperationResult += (sender, e) => { lock (lstDepths) lstDepths.Add(new StackTrace().FrameCount); };
+                QueueWhileRunning(obQueue.handleObject, obQueue.StartQueue, "first");
+
+                Assert.True(StubContext.WaitUntil(() => obQueue.getArrHeaderQueueData(false).Count == 0));
+                Assert.Equal(new[] { "first" }.Concat(Enumerable.Repeat("more", 20)), obStub.Titles());
+                Assert.Empty(obStub.NewQueue().getArrHeaderQueueData(false));
+                lock (lstDepths) Assert.Single(lstDepths.Distinct());
+            }
+        }
+
+        [Fact]
+        public void UnreadableReplyLeavesOperationForTheNextStart()
+        {
+            using (StubContext obStub = new StubContext())
+            {
+                HttpListener obBusy = new HttpListener();
+                string strBusyUrl = "http://127.0.0.1:" + StubContext.FreePort();
+                obBusy.Prefixes.Add(strBusyUrl + "/");
+                obBusy.Start();
+                ThreadPool.QueueUserWorkItem(delegate
+                {
+                    HttpListenerContext obContext = obBusy.GetContext();
+                    byte[] bytPage = System.Text.Encoding.UTF8.GetBytes("<html>busy</html>");
+                    obContext.Response.OutputStream.Write(bytPage, 0, bytPage.Length);
+                    obContext.Response.Close();
+                });
+                ClsNonSingltionQueueLogic obQueue = obStub.NewQueue();
+                obQueue.updateBaseUrl(strBusyUrl);
+                ResultCollector obResults = new ResultCollector();
+                obQueue.evtOperationResult += obResults.OnResult;
+                obQueue.handleObject(StubContext.AddSchedule("v-busy", "busy"));
+                obQueue.StartQueue();
+                Thread.Sleep(500);
+                obBusy.Close();
+                Assert.Empty(obResults.lstResults);
+
+                obQueue.updateBaseUrl(obStub.BaseUrl);
+                obQueue.StartQueue();
+                Assert.Equal("v-busy", obResults.Wait().objClsHeaderQueue.strVerifyId);
+                Assert.Equal(new[] { "busy" }, obStub.Titles());
+            }
+        }
+
+        /// <summary>
+        /// Holds the file open for a moment, as another reader or writer of it would
+        /// </summary>
+        private static void LockBriefly(string strPath)
+        {
+            FileStream fsLocked = new FileStream(strPath, FileMode.Open, FileAccess.Read, FileShare.None);
+            new Thread(() => { Thread.Sleep(300); fsLocked.Dispose(); }).Start();
+        }
+
+        [Fact]
         public void OfflineQueueSurvivesRestartAndIsSentOnline()
         {
             using (StubContext obStub = new StubContext())
@@ -92,7 +172,9 @@ namespace GalveLioLogic.Tests
                 Thread.Sleep(300);
                 Assert.Empty(obStub.Titles());
 
+                LockBriefly(Path.Combine(strSingletonDir, "QData.txt"));
                 Assert.Single(new ClsNonSingltionQueueLogic(strSingletonDir, obStub.TempDir, obStub.BaseUrl, false).getArrHeaderQueueData(false));
+                LockBriefly(Path.Combine(strSingletonDir, "QData.txt"));
                 obSingleton.initialize();
                 Assert.Equal("v-offline", obSingleton.getArrHeaderQueueData(false).Single().strVerifyId);
 
@@ -246,6 +328,31 @@ namespace GalveLioLogic.Tests
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(obStub.UploadDir, "a.txt")));
                 Assert.Equal(new byte[] { 4, 5 }, File.ReadAllBytes(Path.Combine(obStub.UploadDir, "b.txt")));
                 Assert.True(obStub.Verified("v-files"));
+                // the queue was made with blDeleteAfterSent false: the user's files stay
+                Assert.True(obOperation.LstUploadFile.All(obFile => File.Exists(obFile.FilePath)));
+            }
+        }
+
+        [Fact]
+        public void FileQueueGoesOnAfterACopyThatFailed()
+        {
+            using (StubContext obStub = new StubContext())
+            {
+                Directory.Delete(obStub.TempDir);
+                ClsNonSingltionQueueLogic obQueue = obStub.NewQueue();
+                ResultCollector obResults = new ResultCollector();
+                obQueue.evtOperationResult += obResults.OnResult;
+                ClsHeaderQueue obOperation = FileOperation("v-copy", "");
+                obOperation.LstUploadFile = new List<UploadFile> { new UploadFile { FilePath = obStub.SourceFile("d.txt", new byte[] { 7 }), Filename = "d.txt" } };
+                obQueue.handleObject(obOperation);
+                obQueue.StartQueue();
+                Thread.Sleep(300);
+                Assert.Empty(obResults.lstResults);
+
+                Directory.CreateDirectory(obStub.TempDir);
+                obQueue.StartQueue();
+                obResults.Wait();
+                Assert.Equal(new byte[] { 7 }, File.ReadAllBytes(Path.Combine(obStub.UploadDir, "d.txt")));
             }
         }
 

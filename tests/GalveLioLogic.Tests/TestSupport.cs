@@ -96,7 +96,7 @@ namespace GalveLioLogic.Tests
             return true;
         }
 
-        private static int FreePort()
+        public static int FreePort()
         {
             TcpListener obListener = new TcpListener(IPAddress.Loopback, 0);
             obListener.Start();
