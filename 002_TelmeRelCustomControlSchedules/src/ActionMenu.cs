@@ -40,7 +40,10 @@ namespace TelmeRel.CustomControl.Schedules
                     ItemImg.Width = 16;
                     ItemImg.Height = 16;
                     ItemImg.Margin = new Thickness(0, 0, 5, 0);
-                    ItemImg.Source = new BitmapImage(new Uri(obData.strImagePath));
+                    if (!string.IsNullOrEmpty(obData.strImagePath))
+                    {
+                        ItemImg.Source = new BitmapImage(new Uri(obData.strImagePath, UriKind.RelativeOrAbsolute));
+                    }
                     ItemStack.Children.Add(ItemImg);
                     ItemStack.Children.Add(new TextBlock() { Text = obData.strName });
 

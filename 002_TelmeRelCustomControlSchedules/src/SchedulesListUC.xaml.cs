@@ -633,6 +633,7 @@ namespace TelmeRel.CustomControl.Schedules
                     ScheduledTxt.FontWeight = FontWeights.Bold;
                     OutstandingTxt.FontWeight = FontWeights.Normal;
                     CompleteTxt.FontWeight = FontWeights.Normal;
+                    DraftTxt.FontWeight = FontWeights.Normal;
                     strFilter = "scheduled";
 
                 }
@@ -648,6 +649,7 @@ namespace TelmeRel.CustomControl.Schedules
                     ScheduledTxt.FontWeight = FontWeights.Normal;
                     OutstandingTxt.FontWeight = FontWeights.Normal;
                     CompleteTxt.FontWeight = FontWeights.Normal;
+                    DraftTxt.FontWeight = FontWeights.Normal;
                     strFilter = "all";
                 }
                 else if (intNewYear > intCurYear || (intNewYear == intCurYear && (intNewMonth > intCurMonth)))
@@ -661,6 +663,7 @@ namespace TelmeRel.CustomControl.Schedules
                     ScheduledTxt.FontWeight = FontWeights.Bold;
                     OutstandingTxt.FontWeight = FontWeights.Normal;
                     CompleteTxt.FontWeight = FontWeights.Normal;
+                    DraftTxt.FontWeight = FontWeights.Normal;
                     strFilter = "scheduled";
                 }
             }
@@ -881,7 +884,7 @@ namespace TelmeRel.CustomControl.Schedules
         {
             try
             {
-                double headerHeight = ScheduleListGrid.RowDefinitions[0].ActualHeight;
+                double headerHeight = ScheduleListGrid.RowDefinitions.Count > 0 ? ScheduleListGrid.RowDefinitions[0].ActualHeight : 0;
                 double newHeight = Application.Current.MainWindow.ActualHeight- (headerHeight + MainGrid.ActualHeight+165);
                 obSchedulesGridView.SetHeight(newHeight);
             }

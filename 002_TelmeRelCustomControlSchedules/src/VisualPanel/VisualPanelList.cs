@@ -43,7 +43,10 @@ namespace VisualPanel
                 {
                     StackPanel RowStack = new StackPanel() { Orientation = Orientation.Horizontal };
                     Image ItemImg = new Image() { Width = 24, Height = 24, Margin = new Thickness(0, 0, 8, 0) };
-                    ItemImg.Source = new BitmapImage(new Uri(obData.strImagePath));
+                    if (!string.IsNullOrEmpty(obData.strImagePath))
+                    {
+                        ItemImg.Source = new BitmapImage(new Uri(obData.strImagePath, UriKind.RelativeOrAbsolute));
+                    }
                     RowStack.Children.Add(ItemImg);
                     RowStack.Children.Add(new TextBlock() { Text = obData.strName, FontFamily = ffFont, FontSize = dbContentFontSize, Foreground = scbTextColor, VerticalAlignment = VerticalAlignment.Center });
                     if (!string.IsNullOrEmpty(obData.strMessageCounter))
