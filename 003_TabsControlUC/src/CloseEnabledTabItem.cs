@@ -29,17 +29,20 @@ namespace TabsControlUC
             base.OnApplyTemplate();
             if (GetTemplateChild("tabItemCloseButton") is Image image)
             {
+                image.MouseLeftButtonDown -= CloseButton_MouseLeftButtonDown;
                 image.MouseLeftButtonDown += CloseButton_MouseLeftButtonDown;
             }
 
             if (GetTemplateChild("gridHeader") is Grid gridHeader)
             {
+                gridHeader.MouseLeftButtonDown -= headerGrid_MouseLeftButtonDown;
                 gridHeader.MouseLeftButtonDown += headerGrid_MouseLeftButtonDown;
 
                 ContextMenu menu = new ContextMenu();
 
                 this.ContextMenu = menu;
 
+                this.ContextMenuOpening -= HeaderGrid_ContextMenuOpening;
                 this.ContextMenuOpening += HeaderGrid_ContextMenuOpening;
             }
         }

@@ -155,7 +155,7 @@ namespace TabsControlUC
             {
                 foreach (var item in TabCtrl.Items)
                 {
-                    if ((item as CloseEnabledTabItem).Tag.ToString() == strTagInfo)
+                    if ((item as CloseEnabledTabItem)?.Tag?.ToString() == strTagInfo)
                     {
                         obTabItem = item as CloseEnabledTabItem;
 

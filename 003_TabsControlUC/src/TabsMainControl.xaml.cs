@@ -109,6 +109,10 @@ namespace TabsControlUC
                             {
                                 AddMenuItem(obMenu, "New Vertical Tabs Group", "vertical", tabsControlUC);
                             }
+                            else if (tabsControlUC.TabCtrl.Items.Count > 1)
+                            {
+                                AddMenuItem(obMenu, "New Horizontal Tabs Group", "horizontal", tabsControlUC);
+                            }
 
                             if (IsLeftVisible)
                             {
@@ -514,7 +518,7 @@ namespace TabsControlUC
         {
             try
             {
-                if (MainGrid.ColumnDefinitions.Count == 0)
+                if (MainGrid.ColumnDefinitions.Count == 0 && MainGrid.RowDefinitions.Count == 0)
                 {
                     IsHorizontal = false;
                     ColumnDefinition contentColumn = new ColumnDefinition
@@ -548,7 +552,11 @@ namespace TabsControlUC
         {
             try
             {
-                if (MainGrid.RowDefinitions.Count == 0)
+                if (!IsHorizontal && MainGrid.ColumnDefinitions.Count > 0)
+                {
+                    AddNewTab(obContent, strTabName, strToolTip, strTagInfo);
+                }
+                else if (MainGrid.RowDefinitions.Count == 0)
                 {
                     IsHorizontal = true;
                     RowDefinition contentrow = new RowDefinition
