@@ -56,6 +56,7 @@ namespace TelmeRel
             catch (Exception ex)
             {
                 Console.WriteLine(ex.StackTrace);
+                MessageBox.Show("TelmeRel could not start: " + ex.Message + "\nCheck BaseUrl, SessionId and DataDir in TelmeRel.exe.config.", "TelmeRel");
             }
         }
 
