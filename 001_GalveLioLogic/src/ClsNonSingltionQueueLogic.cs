@@ -353,7 +353,7 @@ namespace GalveLio.Logic
 
                 if (strResult != null && strResult.Length > 0)
                 {
-                    Dictionary<string, object> resultMap = objWebServiceAPI.GetServiceResponse1(strResult);
+                    Dictionary<string, object> resultMap = objWebServiceAPI.GetServiceResponse(strResult);
 
                     int intStatus = int.Parse(resultMap["status"].ToString());
 
@@ -433,7 +433,7 @@ namespace GalveLio.Logic
                     String strResult = objWebServiceAPI.GetPost(strBaseUrl, objHeaderQueue.strApiName, strSessionId, strArrParam);
                     if (strResult != null && strResult.Length > 0)
                     {
-                        Dictionary<string, object> resultMap = objWebServiceAPI.GetServiceResponse1(strResult);
+                        Dictionary<string, object> resultMap = objWebServiceAPI.GetServiceResponse(strResult);
                         int intStatus = int.Parse(resultMap["status"].ToString());
                         if (intStatus == 1)
                         {
@@ -628,7 +628,7 @@ namespace GalveLio.Logic
 
                     if (strResult != null && strResult.Length > 0)
                     {
-                        Dictionary<string, object> resultMap = objWebServiceAPI.GetServiceResponse1(strResult);
+                        Dictionary<string, object> resultMap = objWebServiceAPI.GetServiceResponse(strResult);
 
                         int intStatus = int.Parse(resultMap["status"].ToString());
 
@@ -741,7 +741,7 @@ namespace GalveLio.Logic
                         strResult = Encoding.UTF8.GetString(resultData);
                         if (strResult != null && strResult.Length > 0)
                         {
-                            Dictionary<string, object> resultMap = objWebServiceAPI.GetServiceResponse1(strResult);
+                            Dictionary<string, object> resultMap = objWebServiceAPI.GetServiceResponse(strResult);
 
                             int intStatus = int.Parse(resultMap["status"].ToString());
 

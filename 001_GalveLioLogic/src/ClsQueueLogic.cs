@@ -316,7 +316,7 @@ namespace GalveLio.Logic
                     new string[] { "type", objHeaderQueue.strObjType, "action", objHeaderQueue.strOperation, "ref", (strOperation == "add") ? "none" : objHeaderQueue.strObjectId, "verify", objHeaderQueue.strVerifyId });
                 if (strRes != null && strRes.Length > 0)
                 {
-                    Dictionary<string, object> objDres = objWebServiceAPI.GetServiceResponse1(strRes);
+                    Dictionary<string, object> objDres = objWebServiceAPI.GetServiceResponse(strRes);
                      int status = int.Parse(objDres["status"].ToString());
                     if (status == 1)
                     {
@@ -393,7 +393,7 @@ namespace GalveLio.Logic
                     string strRes = objWebServiceAPI.GetPost(strBaseUrl, objHeaderQueue.strApiName, strSessionId, strParamArr);
                     if (strRes != null && strRes.Length > 0)
                     {
-                        Dictionary<string, object> objDres = objWebServiceAPI.GetServiceResponse1(strRes);
+                        Dictionary<string, object> objDres = objWebServiceAPI.GetServiceResponse(strRes);
                         int status = int.Parse(objDres["status"].ToString());
                         if (status == 1)
                         {
@@ -553,7 +553,7 @@ namespace GalveLio.Logic
                     strFileUploadApiResponse = objWebServiceAPI.uploadFile(serviceUrl, strNewFilePath, getIntInternet(), objHeaderQueue);
                     if (strFileUploadApiResponse != null && strFileUploadApiResponse.Length > 0)
                     {
-                        Dictionary<string, object> objDres = objWebServiceAPI.GetServiceResponse1(strFileUploadApiResponse);
+                        Dictionary<string, object> objDres = objWebServiceAPI.GetServiceResponse(strFileUploadApiResponse);
                         int status = int.Parse(objDres["status"].ToString());
                         if (status == 1)
                         {
@@ -652,7 +652,7 @@ namespace GalveLio.Logic
                         strResponse = Encoding.UTF8.GetString(bytResult);
                         if (strResponse != null && strResponse.Length > 0)
                         {
-                            Dictionary<string, object> objDres = objWebServiceAPI.GetServiceResponse1(strResponse);
+                            Dictionary<string, object> objDres = objWebServiceAPI.GetServiceResponse(strResponse);
                             int status = int.Parse(objDres["status"].ToString());
                             if (status == 1)
                             {

@@ -59,7 +59,7 @@ namespace GalveLioLogic.Tests
                     ClsQResultArgs obResult = obResults.Wait();
                     Assert.Equal("v-send", obResult.objClsHeaderQueue.strVerifyId);
                     Assert.False(obResult.IsVerify);
-                    Assert.Equal("1", new WebServiceAPI().GetServiceResponse1(obResult.strResult)["status"].ToString());
+                    Assert.Equal("1", new WebServiceAPI().GetServiceResponse(obResult.strResult)["status"].ToString());
                     Assert.True(StubContext.WaitUntil(() => obQueue.getArrHeaderQueueData(false).Count == 0));
                     Assert.Equal(new[] { strTitle }.Concat(Enumerable.Repeat("more", 20)), obStub.Titles());
                     Assert.Empty(new ClsNonSingltionQueueLogic(strSingletonDir, obStub.TempDir, obStub.BaseUrl, false).getArrHeaderQueueData(false));
@@ -263,7 +263,7 @@ namespace GalveLioLogic.Tests
                 obQueue.handleObject(FileOperation("v-file", strPath));
                 obQueue.StartQueue();
 
-                Assert.Equal("1", new WebServiceAPI().GetServiceResponse1(obResults.Wait().strResult)["status"].ToString());
+                Assert.Equal("1", new WebServiceAPI().GetServiceResponse(obResults.Wait().strResult)["status"].ToString());
                 Assert.Equal(bytContent, File.ReadAllBytes(Path.Combine(obStub.UploadDir, "photo.bin")));
                 Assert.Equal(100, lstProgress.Last());
                 Assert.False(File.Exists(obStub.TempDir + "photo.bin"));

@@ -64,7 +64,7 @@ namespace GalveLioLogic.Tests
             WebServiceAPI obApi = new WebServiceAPI();
             string strRes = obApi.GetPost(BaseUrl, "schedules", Session, new[] { "my", "12-2026", "filter", "all", "type", "none", "group", "none" });
             List<string> lstTitles = new List<string>();
-            foreach (object obSchedule in (IEnumerable)obApi.GetServiceResponse1(strRes)["schedules"])
+            foreach (object obSchedule in (IEnumerable)obApi.GetServiceResponse(strRes)["schedules"])
                 lstTitles.Add(((Dictionary<string, object>)obSchedule)["title"].ToString());
             return lstTitles;
         }
@@ -73,7 +73,7 @@ namespace GalveLioLogic.Tests
         {
             WebServiceAPI obApi = new WebServiceAPI();
             string strRes = obApi.GetPost(BaseUrl, "verify", Session, new[] { "type", "schedule", "action", "add", "ref", "none", "verify", strVerifyId });
-            return obApi.GetServiceResponse1(strRes)["status"].ToString() == "1";
+            return obApi.GetServiceResponse(strRes)["status"].ToString() == "1";
         }
 
         public static ClsHeaderQueue AddSchedule(string strVerifyId, string strTitle)

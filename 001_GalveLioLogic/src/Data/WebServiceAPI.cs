@@ -73,7 +73,7 @@ namespace GalveLio.Data
         /// <summary>
         /// To read a JSON answer of the server
         /// </summary>
-        public Dictionary<string, object> GetServiceResponse1(string strResponse)
+        public Dictionary<string, object> GetServiceResponse(string strResponse)
         {
             return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(strResponse);
         }

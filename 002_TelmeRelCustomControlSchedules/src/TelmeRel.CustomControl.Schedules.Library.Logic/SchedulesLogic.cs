@@ -159,7 +159,7 @@ namespace TelmeRel.CustomControl.Schedules.Library.Logic
                 {
                     return false;
                 }
-                Dictionary<string, object> dicResult = obWebServiceAPI.GetServiceResponse1(strResult);
+                Dictionary<string, object> dicResult = obWebServiceAPI.GetServiceResponse(strResult);
                 if (dicResult["status"].ToString() != "1")
                 {
                     return false;
@@ -310,7 +310,7 @@ namespace TelmeRel.CustomControl.Schedules.Library.Logic
                 {
                     return;
                 }
-                Dictionary<string, object> dicResult = obWebServiceAPI.GetServiceResponse1(e.strResult);
+                Dictionary<string, object> dicResult = obWebServiceAPI.GetServiceResponse(e.strResult);
                 if (dicResult["status"].ToString() == "1")
                 {
                     if (dicResult.ContainsKey("id"))
