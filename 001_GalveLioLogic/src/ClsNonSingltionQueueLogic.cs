@@ -169,11 +169,11 @@ namespace GalveLio.Logic
         {
             try
             {
-                Thread queThread = new Thread(ProcessQueue1);
+                Thread queThread = new Thread(ProcessQueueInLock);
                 queThread.IsBackground = true;
                 queThread.Start();
 
-                Thread fileQueThread = new Thread(ProcessFileQueue1);
+                Thread fileQueThread = new Thread(ProcessFileQueueInLock);
                 fileQueThread.IsBackground = true;
                 fileQueThread.Start();
 
@@ -202,13 +202,13 @@ namespace GalveLio.Logic
         /**
          * To process queue starting from very first request to process
          */
-        private void ProcessQueue1()
+        private void ProcessQueueInLock()
         {
             try
             {
                 if ((isDirect || getIntInternet() != 0) && (!isSignout && !blQRunning) && arrHeaderQueue.Count > 0)
                 {
-                    lock (process1)
+                    lock (objLockProcessQueue)
                     {
                         try
                         {
@@ -230,13 +230,13 @@ namespace GalveLio.Logic
             }
         }
 
-        private void ProcessFileQueue1()
+        private void ProcessFileQueueInLock()
         {
             try
             {
                 if ((isDirect || getIntInternet() != 0) && (!isSignout && !blFileQRunning) && arrFileHeaderQueue.Count > 0)
                 {
-                    lock (processfile)
+                    lock (objLockProcessFileQueue)
                     {
                         try
                         {
@@ -258,8 +258,8 @@ namespace GalveLio.Logic
             }
         }
 
-        Object process1 = new Object();
-        Object processfile = new Object();
+        Object objLockProcessQueue = new Object();
+        Object objLockProcessFileQueue = new Object();
 
         /**
          * To process queue starting from very first request to process
@@ -386,12 +386,12 @@ namespace GalveLio.Logic
                     if (!objHeaderQueue.isFileUploading)
                     {
                         blQRunning = false;
-                        new Thread(ProcessQueue1) { IsBackground = true }.Start();
+                        new Thread(ProcessQueueInLock) { IsBackground = true }.Start();
                     }
                     else
                     {
                         blFileQRunning = false;
-                        new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                        new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                     }
                 }
             }
@@ -458,7 +458,7 @@ namespace GalveLio.Logic
                         {
                             Thread.Sleep(CommonStaticData.intTimeOut);
                             blQRunning = false;
-                            new Thread(ProcessQueue1) { IsBackground = true }.Start();
+                            new Thread(ProcessQueueInLock) { IsBackground = true }.Start();
                         }
                         else
                         {
@@ -577,12 +577,12 @@ namespace GalveLio.Logic
                 if (!objHeaderQueue.isFileUploading)
                 {
                     blQRunning = false;
-                    new Thread(ProcessQueue1) { IsBackground = true }.Start();
+                    new Thread(ProcessQueueInLock) { IsBackground = true }.Start();
                 }
                 else
                 {
                     blFileQRunning = false;
-                    new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                    new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                 }
             }
         }
@@ -682,7 +682,7 @@ namespace GalveLio.Logic
                         {
                             Thread.Sleep(CommonStaticData.intTimeOut);
                             blFileQRunning = false;
-                            new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                            new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                         }
                         else
                         {
@@ -783,7 +783,7 @@ namespace GalveLio.Logic
                             {
                                 Thread.Sleep(CommonStaticData.intTimeOut);
                                 blFileQRunning = false;
-                                new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                                new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                             }
                             else
                             {
@@ -797,7 +797,7 @@ namespace GalveLio.Logic
                         {
                             Thread.Sleep(CommonStaticData.intTimeOut);
                             blFileQRunning = false;
-                            new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                            new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                         }
                         else
                         {

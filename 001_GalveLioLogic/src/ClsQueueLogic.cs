@@ -33,8 +33,8 @@ namespace GalveLio.Logic
         static ClsQueueLogic objClsQueueLogic;
         public bool isSignout = false;
 
-        private object process1 = new object();
-        private object processfile = new object();
+        private object objLockProcessQueue = new object();
+        private object objLockProcessFileQueue = new object();
 
         private ClsQueueLogic(string strQDataDirPath, string strFileTempDir, string strBaseURL, bool blDeleteAfterSent)
         {
@@ -150,11 +150,11 @@ namespace GalveLio.Logic
         {
             try
             {
-                Thread t = new Thread(ProcessQueue1);
+                Thread t = new Thread(ProcessQueueInLock);
                 t.IsBackground = true;
                 t.Start();
 
-                Thread t2 = new Thread(ProcessFileQueue1);
+                Thread t2 = new Thread(ProcessFileQueueInLock);
                 t2.IsBackground = true;
                 t2.Start();
             }
@@ -178,13 +178,13 @@ namespace GalveLio.Logic
             }
         }
 
-        private void ProcessQueue1()
+        private void ProcessQueueInLock()
         {
             try
             {
                 if (getIntInternet() != 0 && !isSignout && !blQRunning && arrHeaderQueue.Count > 0)
                 {
-                    Monitor.Enter(process1);
+                    Monitor.Enter(objLockProcessQueue);
                     try
                     {
                         if (getIntInternet() != 0 && !isSignout && !blQRunning && arrHeaderQueue.Count > 0)
@@ -196,7 +196,7 @@ namespace GalveLio.Logic
                     {
                         Console.WriteLine(e.StackTrace);
                     }
-                    Monitor.Exit(process1);
+                    Monitor.Exit(objLockProcessQueue);
                 }
             }
             catch (Exception e)
@@ -209,13 +209,13 @@ namespace GalveLio.Logic
 
        
 
-        private void ProcessFileQueue1()
+        private void ProcessFileQueueInLock()
         {
             try
             {
                 if (getIntInternet() != 0 && !isSignout && !blFileQRunning && arrFileHeaderQueue.Count > 0)
                 {
-                    Monitor.Enter(processfile);
+                    Monitor.Enter(objLockProcessFileQueue);
                     try
                     {
                         if (getIntInternet() != 0 && !isSignout && !blFileQRunning && arrFileHeaderQueue.Count > 0)
@@ -227,7 +227,7 @@ namespace GalveLio.Logic
                     {
                         Console.WriteLine(e.StackTrace);
                     }
-                    Monitor.Exit(processfile);
+                    Monitor.Exit(objLockProcessFileQueue);
                 }
             }
             catch (Exception e)
@@ -347,12 +347,12 @@ namespace GalveLio.Logic
                     if (!objHeaderQueue.isFileUploading)
                     {
                         blQRunning = false;
-                        new Thread(ProcessQueue1) { IsBackground = true }.Start();
+                        new Thread(ProcessQueueInLock) { IsBackground = true }.Start();
                     }
                     else
                     {
                         blFileQRunning = false;
-                        new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                        new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                     }
                 }
             }
@@ -413,7 +413,7 @@ namespace GalveLio.Logic
                     {
                         Thread.Sleep(CommonStaticData.intTimeOut);
                         blQRunning = false;
-                        new Thread(ProcessQueue1) { IsBackground = true }.Start();
+                        new Thread(ProcessQueueInLock) { IsBackground = true }.Start();
                     }
                 }
             }
@@ -517,12 +517,12 @@ namespace GalveLio.Logic
                 if (!objHeaderQueue.isFileUploading)
                 {
                     blQRunning = false;
-                    new Thread(ProcessQueue1) { IsBackground = true }.Start();
+                    new Thread(ProcessQueueInLock) { IsBackground = true }.Start();
                 }
                 else
                 {
                     blFileQRunning = false;
-                    new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                    new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                 }
             }
         }
@@ -600,7 +600,7 @@ namespace GalveLio.Logic
                     {
                         Thread.Sleep(CommonStaticData.intTimeOut);
                         blFileQRunning = false;
-                        new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                        new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                     }
                 }
                 else
@@ -685,14 +685,14 @@ namespace GalveLio.Logic
                         {
                             Thread.Sleep(CommonStaticData.intTimeOut);
                             blFileQRunning = false;
-                            new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                            new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                         }
                     }
                     else
                     {
                         Thread.Sleep(CommonStaticData.intTimeOut);
                         blFileQRunning = false;
-                        new Thread(ProcessFileQueue1) { IsBackground = true }.Start();
+                        new Thread(ProcessFileQueueInLock) { IsBackground = true }.Start();
                     }
 
                 }
