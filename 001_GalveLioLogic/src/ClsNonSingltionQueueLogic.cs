@@ -712,7 +712,7 @@ namespace GalveLio.Logic
             String strResult = null;
             try
             {
-                bool blAllExist = false;
+                bool blIsFileMissing = false;
                 foreach (var item in objHeaderQueue.LstUploadFile)
                 {
                     if (File.Exists(item.FilePath))
@@ -729,10 +729,10 @@ namespace GalveLio.Logic
                     else
                     {
                         item.isFileAvailable = false;
-                        blAllExist = true;
+                        blIsFileMissing = true;
                     }
                 }
-                if (!blAllExist)
+                if (!blIsFileMissing)
                 {
                     byte[] resultData = objWebServiceAPI.UploadFiles(strBaseUrl + "/" + objHeaderQueue.strApiName + "/" + strSessionId + "/", objHeaderQueue.LstUploadFile, objHeaderQueue.objHashMapData);
                     

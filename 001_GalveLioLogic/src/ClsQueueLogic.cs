@@ -429,13 +429,13 @@ namespace GalveLio.Logic
             try
             {
                 List<string> lstKeys = new List<string>(objDicParam.Keys);
-                string[] strArrayToDoq = new string[lstKeys.Count * 2];
+                string[] strArrParam = new string[lstKeys.Count * 2];
                 for (int index = 0; index < lstKeys.Count * 2; index += 2)
                 {
-                    strArrayToDoq[index] = lstKeys[index / 2];
-                    strArrayToDoq[index + 1] = (objDicParam[strArrayToDoq[index]] != null) ? (ReplaceSpecialCharToAscii(objDicParam[strArrayToDoq[index]])) : "";
+                    strArrParam[index] = lstKeys[index / 2];
+                    strArrParam[index + 1] = (objDicParam[strArrParam[index]] != null) ? (ReplaceSpecialCharToAscii(objDicParam[strArrParam[index]])) : "";
                 }
-                return strArrayToDoq;
+                return strArrParam;
             }
             catch (Exception e)
             {
@@ -621,7 +621,7 @@ namespace GalveLio.Logic
             string strResponse = null;
             try
             {
-                Boolean blIsFileAvailable = false;
+                Boolean blIsFileMissing = false;
                 foreach (UploadFile uploadFile in objHeaderQueue.LstUploadFile)
                 {
                     if (File.Exists(uploadFile.FilePath))
@@ -639,11 +639,11 @@ namespace GalveLio.Logic
                     else
                     {
                         uploadFile.isFileAvailable = false;
-                        blIsFileAvailable = true;
+                        blIsFileMissing = true;
                     }
                 }
 
-                if (blIsFileAvailable == false)
+                if (blIsFileMissing == false)
                 {
                     byte[] bytResult = objWebServiceAPI.UploadFiles(strBaseUrl + "/" + objHeaderQueue.strApiName + "/" + strSessionId + "/",
                                                             objHeaderQueue.LstUploadFile, objHeaderQueue.objHashMapData);
