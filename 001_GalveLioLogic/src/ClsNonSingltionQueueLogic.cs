@@ -10,7 +10,6 @@ namespace GalveLio.Logic
 {
     public class ClsNonSingltionQueueLogic
     {
-        private bool blDisplayException;
         public event EventHandler<ClsQResultArgs> evtOperationResult;
         public event EventHandler evtProgress;
 
@@ -342,13 +341,6 @@ namespace GalveLio.Logic
             {
                 String strActivity = objHeaderQueue.strOperation;
 
-                String strVerifyURL = strBaseUrl + "/verify";
-                if (strSessionId != null && strSessionId.Length > 0)
-                {
-                    strVerifyURL = strVerifyURL + "/" + strSessionId;
-                }
-
-
                 String strResult = objWebServiceAPI.GetPost(strBaseUrl, "verify", strSessionId, new string[] { "type", objHeaderQueue.strObjType, "action", objHeaderQueue.strOperation, "ref", strActivity == "add" ? "none" : objHeaderQueue.strObjectId, "verify", objHeaderQueue.strVerifyId });
 
                 if (strResult != null && strResult.Length > 0)
@@ -508,14 +500,11 @@ namespace GalveLio.Logic
             {
                 String[] arrStr = { "%", "'", "\"", "&", "!", "+", "?", "#", "|" };
                 String[] arrAscii = { "25", "27", "22", "26", "21", "2B", "3F", "23", "7C" };
-                String strConvertedString = "";
-
                 if (arrStr.Length == arrAscii.Length)
                 {
                     for (int i = 0; i < arrStr.Length; i++)
                     {
-                        strConvertedString = strOrgnalString.Replace(arrStr[i], "%" + arrAscii[i]);
-                        strOrgnalString = strConvertedString;
+                        strOrgnalString = strOrgnalString.Replace(arrStr[i], "%" + arrAscii[i]);
                     }
                 }
 

@@ -15,7 +15,6 @@ namespace GalveLio.Logic
     {
         public event EventHandler<ClsQResultArgs> evtOperationResult;
         public event EventHandler evtProgress;
-        private bool blDisplayException = false;
         private List<ClsHeaderQueue> arrHeaderQueue;
         private List<ClsHeaderQueue> arrFileHeaderQueue;
         bool blQRunning = false;
@@ -306,12 +305,6 @@ namespace GalveLio.Logic
             try
             {
                 string strOperation = objHeaderQueue.strOperation;
-                string serverURL = strBaseUrl + "/verify";
-                if (strSessionId != null && strSessionId.Length > 0)
-                {
-                    serverURL = serverURL + "/" + strSessionId;
-                }
-                 
                 string strRes = objWebServiceAPI.GetPost(strBaseUrl, "verify", strSessionId,
                     new string[] { "type", objHeaderQueue.strObjType, "action", objHeaderQueue.strOperation, "ref", (strOperation == "add") ? "none" : objHeaderQueue.strObjectId, "verify", objHeaderQueue.strVerifyId });
                 if (strRes != null && strRes.Length > 0)
@@ -451,25 +444,17 @@ namespace GalveLio.Logic
             {
                 String[] specialChars = { "%", "'", "\"", "&", "!", "+", "?", "#", "|" };
                 String[] charASCII = { "25", "27", "22", "26", "21", "2B", "3F", "23", "7C" };
-                String greeting = "";
                 if (specialChars.Length == charASCII.Length)
                 {
                     for (int i = 0; i < specialChars.Length; i++)
                     {
-                        greeting = strOrgnalString.Replace(specialChars[i], "%" + charASCII[i]);
-                        strOrgnalString = greeting;
+                        strOrgnalString = strOrgnalString.Replace(specialChars[i], "%" + charASCII[i]);
                     }
-                }
-                else
-                {
                 }
                 return strOrgnalString;
             }
             catch (Exception e)
             {
-                if (CommonStaticData.blDisplayException)
-                {
-                }
                 throw e;
             }
         }

@@ -13,7 +13,5 @@ namespace GalveLio.Data
         /// The wait in ms before a failed operation is tried again
         /// </summary>
         public static int intTimeOut = 5000;
-
-        public static bool blDisplayException = false;
     }
 }
