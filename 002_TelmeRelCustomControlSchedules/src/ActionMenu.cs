@@ -12,7 +12,7 @@ namespace TelmeRel.CustomControl.Schedules
     /// </summary>
     public class ActionMenu : UserControl
     {
-        public WrapPanel TheObject;
+        public WrapPanel ActionWrap;
 
         /// <summary>
         /// sender = the chosen VisualPanelData
@@ -21,9 +21,9 @@ namespace TelmeRel.CustomControl.Schedules
 
         public ActionMenu()
         {
-            TheObject = new WrapPanel();
-            TheObject.Orientation = Orientation.Horizontal;
-            this.Content = TheObject;
+            ActionWrap = new WrapPanel();
+            ActionWrap.Orientation = Orientation.Horizontal;
+            this.Content = ActionWrap;
         }
 
         public void DisplayActionMenu(List<VisualPanelData> lstVisualData)
@@ -31,7 +31,7 @@ namespace TelmeRel.CustomControl.Schedules
             try
             {
                 TelmeRel.Library.StyleLibrary obStyleLibrary = TelmeRel.Library.StyleLibrary.Instance();
-                TheObject.Children.Clear();
+                ActionWrap.Children.Clear();
                 foreach (VisualPanelData obData in lstVisualData)
                 {
                     StackPanel ItemStack = new StackPanel();
@@ -54,7 +54,7 @@ namespace TelmeRel.CustomControl.Schedules
                     ItemBtn.FontFamily = obStyleLibrary.ffApp;
                     ItemBtn.FontSize = obStyleLibrary.dbContentFontSize;
                     ItemBtn.Click += (sender, e) => evtSelected?.Invoke(obData, EventArgs.Empty);
-                    TheObject.Children.Add(ItemBtn);
+                    ActionWrap.Children.Add(ItemBtn);
                 }
             }
             catch (Exception ex)

@@ -459,7 +459,7 @@ namespace TelmeRel.CustomControl.Schedules
             {
                 obTypesVisualPanel = new VisualPanelList();
                 obTypesVisualPanel.Margin = new Thickness(0, 10, 0, 0);
-                obTypesVisualPanel.evtSelected += new EventHandler(ObLeadFielsVisualPanel_evtSelected);
+                obTypesVisualPanel.evtSelected += new EventHandler(ObTypesVisualPanel_evtSelected);
                 Grid.SetColumnSpan(obTypesVisualPanel, 2);
                 Grid.SetRow(obTypesVisualPanel, 1);
 
@@ -474,7 +474,7 @@ namespace TelmeRel.CustomControl.Schedules
 
         #region Visual panel Events
 
-        private void ObLeadFielsVisualPanel_evtSelected(object sender, EventArgs e)
+        private void ObTypesVisualPanel_evtSelected(object sender, EventArgs e)
         {
             try
             {
@@ -865,7 +865,7 @@ namespace TelmeRel.CustomControl.Schedules
             {
                 System.Windows.Threading.DispatcherTimer obDtrTimer = new System.Windows.Threading.DispatcherTimer();
                 obDtrTimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
-                obDtrTimer.Tick += Dis_Tick;
+                obDtrTimer.Tick += ObDtrTimer_Tick;
                 obDtrTimer.Start();
             }
             catch(Exception ex)
@@ -875,12 +875,12 @@ namespace TelmeRel.CustomControl.Schedules
         }
 
         
-        private void Dis_Tick(object sender, EventArgs e)
+        private void ObDtrTimer_Tick(object sender, EventArgs e)
         {
             ((System.Windows.Threading.DispatcherTimer)sender).Stop();
-            ScheduleListGrid_Loaded1(null, null);
+            ScheduleListGrid_Loaded(null, null);
         }
-        public void ScheduleListGrid_Loaded1(object sender, RoutedEventArgs e)
+        public void ScheduleListGrid_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -1003,7 +1003,7 @@ namespace TelmeRel.CustomControl.Schedules
                     TelmeRel.CustomControl.Schedules.Library.Logic.SchedulesLogic.blSelection = true;
                     AddScheduleBtn.Visibility = Visibility.Collapsed;
                     obActionMenu.Visibility = Visibility.Visible;
-                    obActionMenu.TheObject.Visibility = Visibility.Visible;
+                    obActionMenu.ActionWrap.Visibility = Visibility.Visible;
                     obActionMenu.DisplayActionMenu(lstVisualData);
                 }
                 else
@@ -1011,7 +1011,7 @@ namespace TelmeRel.CustomControl.Schedules
                     TelmeRel.CustomControl.Schedules.Library.Logic.SchedulesLogic.blSelection = false;
                     AddScheduleBtn.Visibility = Visibility.Visible;
                     obActionMenu.Visibility = Visibility.Collapsed;
-                    obActionMenu.TheObject.Visibility = Visibility.Collapsed;
+                    obActionMenu.ActionWrap.Visibility = Visibility.Collapsed;
                     obActionMenu.DisplayActionMenu(lstVisualData);
                 }
             }
@@ -1227,10 +1227,10 @@ namespace TelmeRel.CustomControl.Schedules
                             try
                             {
                                 strMy = obSchedulesLogic.GetSelectedMY(MonthCmb, YearCmb);
-                                int intMOnth = obSchedulesLogic.GetSelectedMonth(MonthCmb);
-                                strSelectedMonth = intMOnth < 10 ? "0" + intMOnth.ToString() : intMOnth.ToString();
+                                int intMonth = obSchedulesLogic.GetSelectedMonth(MonthCmb);
+                                strSelectedMonth = intMonth < 10 ? "0" + intMonth.ToString() : intMonth.ToString();
                                 intYear = obSchedulesLogic.GetSelectedYear(YearCmb);
-                                AddBlankSchedule(intYear, intMOnth, obSchedulesGridView.Scheduleslstbx, strFilter);
+                                AddBlankSchedule(intYear, intMonth, obSchedulesGridView.Scheduleslstbx, strFilter);
                             }
                             catch (Exception ex)
                             {
@@ -1255,7 +1255,7 @@ namespace TelmeRel.CustomControl.Schedules
                                             }
                                             MonthYearStack.Visibility = Visibility.Visible;
                                         }
-                                        DisplayScheduleListInBackgroundThread();
+                                        DisplayScheduleList();
                                     }
                                     catch (Exception ex)
                                     {
@@ -1281,7 +1281,7 @@ namespace TelmeRel.CustomControl.Schedules
                                             }
                                             MonthYearStack.Visibility = Visibility.Visible;
                                         }
-                                        DisplayScheduleListInBackgroundThread();
+                                        DisplayScheduleList();
                                     }
                                     catch (Exception ex)
                                     {
@@ -1398,7 +1398,7 @@ namespace TelmeRel.CustomControl.Schedules
                                 }
                                 MonthYearStack.Visibility = Visibility.Visible;
                             }
-                            DisplayScheduleListInBackgroundThread();
+                            DisplayScheduleList();
                         }
                         catch (Exception ex)
                         {
@@ -1431,7 +1431,7 @@ namespace TelmeRel.CustomControl.Schedules
             
         }
 
-        private void DisplayScheduleListInBackgroundThread()
+        private void DisplayScheduleList()
         {
             try
             {
@@ -1465,21 +1465,21 @@ namespace TelmeRel.CustomControl.Schedules
         {
             try
             {
-                ScheduleDetails obScheduleDt2 = null;
+                ScheduleDetails obScheduleDt = null;
                 for (int intCount = 0; intCount < obSchedulesGridView.Scheduleslstbx.Children.Count; intCount++)
                 {
-                    ScheduleDetails obScheduleDt3 = (ScheduleDetails)obSchedulesGridView.Scheduleslstbx.Children[intCount];
-                    TelmeRel.CustomControl.Schedules.Library.schedule obScheduleData2 = (TelmeRel.CustomControl.Schedules.Library.schedule)obScheduleDt3.Tag;
-                    if (obScheduleData2.strDate == obScheduleData.strDate)
+                    ScheduleDetails obItemScheduleDt = (ScheduleDetails)obSchedulesGridView.Scheduleslstbx.Children[intCount];
+                    TelmeRel.CustomControl.Schedules.Library.schedule obItemScheduleData = (TelmeRel.CustomControl.Schedules.Library.schedule)obItemScheduleDt.Tag;
+                    if (obItemScheduleData.strDate == obScheduleData.strDate)
                     {
-                        obScheduleDt2 = obScheduleDt3;
+                        obScheduleDt = obItemScheduleDt;
                         break;
                     }
                 }
-                if (obScheduleDt2 != null)
+                if (obScheduleDt != null)
                 {
-                    obScheduleDt2.Tag = obScheduleData;
-                    obScheduleDt2.UpdateData(obScheduleData);
+                    obScheduleDt.Tag = obScheduleData;
+                    obScheduleDt.UpdateData(obScheduleData);
 
                 }
             }
@@ -1586,18 +1586,18 @@ namespace TelmeRel.CustomControl.Schedules
         {
             try
             {
-                ScheduleDetails obScheduleDt2 = (ScheduleDetails)sender;
+                ScheduleDetails obScheduleDt = (ScheduleDetails)sender;
                 
-                TelmeRel.CustomControl.Schedules.Library.Activity obActivity = (TelmeRel.CustomControl.Schedules.Library.Activity)obScheduleDt2.Tag;
-                if (obScheduleDt2 != null)
+                TelmeRel.CustomControl.Schedules.Library.Activity obActivity = (TelmeRel.CustomControl.Schedules.Library.Activity)obScheduleDt.Tag;
+                if (obScheduleDt != null)
                 {
-                    if (obScheduleDt2.SelectScheduleChk.IsChecked.Value)
+                    if (obScheduleDt.SelectScheduleChk.IsChecked.Value)
                     {
-                        lstSelectedSchedule.Add(obScheduleDt2);
+                        lstSelectedSchedule.Add(obScheduleDt);
 
                     }
                     else
-                        lstSelectedSchedule.Remove(obScheduleDt2);
+                        lstSelectedSchedule.Remove(obScheduleDt);
                 }
                 if (lstSelectedSchedule.Count > 0)
                 {
