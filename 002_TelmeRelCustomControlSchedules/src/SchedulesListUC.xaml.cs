@@ -1135,10 +1135,7 @@ namespace TelmeRel.CustomControl.Schedules
         {
             try
             {
-                if (blStatus)
-                {
-                }
-                else
+                if (!blStatus)
                 {
                     obScheduleDt.SelectScheduleChk.IsChecked = false;
                 }
@@ -1382,7 +1379,7 @@ namespace TelmeRel.CustomControl.Schedules
                         Console.WriteLine(ex.StackTrace);
                     }
                 }));
-                bool blUpdateMonthYearCmb = obAssistantData.nonParameters["blUpdateMonthYearCmb"].ToLower() == "true" ? true : false;
+                bool blUpdateMonthYearCmb = obAssistantData.nonParameters["blUpdateMonthYearCmb"].ToLower() == "true";
                 obSchedulesLogic.HandleResponse(strResult, blUpdateMonthYearCmb, MonthCmb, YearCmb, intYear, strSelectedMonth, this.Dispatcher);
                 if (obSchedulesLogic.lstSchedules != null)
                 {
