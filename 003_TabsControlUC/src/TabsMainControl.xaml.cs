@@ -602,8 +602,7 @@ namespace TabsControlUC
 
                     if (IsClear)
                     {
-                        object o = MainGrid.Children[MainGrid.Children.Count - 1] as TabsControlUC;
-                        TabsControlUC tabs = o as TabsControlUC;
+                        TabsControlUC tabs = MainGrid.Children[MainGrid.Children.Count - 1] as TabsControlUC;
                         tabs.AddTabItem(strTabName, strToolTip, strTagInfo, obContent);
                     }
                 }
